@@ -36,14 +36,14 @@ namespace HomeShot
 		}
 
 		/// <summary>
-		/// Reads the "HoneyShot" section, while the GUI writes "HomeShot"; rendering_path must name
+		/// Reads the "HomeShot" section; rendering_path must name
 		/// a RenderingPath member (case ignored), or Enum.Parse throws.
 		/// </summary>
 		public void optimize()
 		{
-			cam.hdr = ModPrefs.GetBool("HoneyShot", "hdr", false, false);
+			cam.hdr = ModPrefs.GetBool("HomeShot", "hdr", false, false);
 			cam.renderingPath = (RenderingPath)System.Enum.Parse(typeof(RenderingPath),
-				ModPrefs.GetString("HoneyShot", "rendering_path", "", false), true);
+				ModPrefs.GetString("HomeShot", "rendering_path", "", false), true);
 		}
 
 		/// <summary>
