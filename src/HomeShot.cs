@@ -270,12 +270,12 @@ namespace HomeShot
 		{
 			if (showGrid)
 			{
-				// Reads the "HoneyShot" section; if width or height is 0, the divisions below give
+				// Reads the "HomeShot" section; if width or height is 0, the divisions below give
 				// NaN or infinity and the box is not meaningful.
-				int captureW = ModPrefs.GetInt("HoneyShot", "width", 0, false);
-				int captureH = ModPrefs.GetInt("HoneyShot", "height", 0, false);
-				int outputW = ModPrefs.GetInt("HoneyShot", "output_width", 0, false);
-				int outputH = ModPrefs.GetInt("HoneyShot", "output_height", 0, false);
+				int captureW = ModPrefs.GetInt("HomeShot", "width", 0, false);
+				int captureH = ModPrefs.GetInt("HomeShot", "height", 0, false);
+				int outputW = ModPrefs.GetInt("HomeShot", "output_width", 0, false);
+				int outputH = ModPrefs.GetInt("HomeShot", "output_height", 0, false);
 				// Output is centred in the capture; for 1920x1080 capture and 960x1080 output the
 				// anchor is (480, 0).
 				int anchorW = (captureW - outputW) / 2;

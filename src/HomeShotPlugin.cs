@@ -403,6 +403,10 @@ namespace HomeShot
             {
                 new GameObject("HoneyShotGui").AddComponent<HoneyShotGui>();
             }
+            if (!GameObject.Find("UiToggler"))
+            {
+                new GameObject("UiToggler").AddComponent<UiToggler>();
+            }
             Console.WriteLine("OnLevelWasLoaded {0}", level);
             CardCapture cardCapture = UnityEngine.Object.FindObjectOfType<CardCapture>();
             Console.WriteLine("cardCapture  = {0}", cardCapture);

@@ -23,7 +23,7 @@ namespace HomeShot.Tests
                 "antialias = 1", "optimize_camera = 0", "hdr = 1", "rendering_path = DeferredShading",
                 "card_watermark = 1", "use_jpeg = 0", "jpeg_quality = 75", "watermark = 0", "watermark_png ="
             }, prefs.Select(line => line.Trim()).Where(line => line.Length > 0));
-            foreach (string name in new[] { "HoneyShotGrid", "HoneyShotGui" })
+            foreach (string name in new[] { "HoneyShotGrid", "HoneyShotGui", "UiToggler" })
             {
                 Assert.Single(Object.FindObjectsOfType<GameObject>(), gameObject => gameObject.name == name);
             }
