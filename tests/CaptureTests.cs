@@ -12,8 +12,12 @@ namespace HomeShot.Tests
     public class CaptureTests : GameFolder
     {
         [Fact]
-        public void PauseAndCtrlAltBackQuoteCaptureTheCamerasAtTheCaptureSize()
+        public void PauseAndCtrlAltBackQuoteCaptureTheCamerasWithoutTargetsAtTheCaptureSize()
         {
+            Camera mirror = new GameObject("Mirror Camera").AddComponent<Camera>();
+            mirror.depth = 2;
+            mirror.clearFlags = CameraClearFlags.SolidColor;
+            mirror.targetTexture = RenderTexture.GetTemporary(8, 8, 24, RenderTextureFormat.ARGB32);
             Start("width = 64", "height = 36", "output_width = 64", "output_height = 36");
 
             foreach (string keys in new[] { "Pause", "Ctrl+Alt+BackQuote" })
