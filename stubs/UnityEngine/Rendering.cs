@@ -274,7 +274,7 @@ namespace UnityEngine
         /// </summary>
         private byte[] TopDownBytes()
         {
-            int channels = format == TextureFormat.RGB24 ? 3 : 4;
+            int channels = (int)Components();
             byte[] bytes = new byte[pixels.Length * channels];
             for (int i = 0; i < pixels.Length; i++)
             {
