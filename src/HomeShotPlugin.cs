@@ -131,11 +131,17 @@ namespace HomeShot
                 path = Path.Combine("UserData/Chara/male", "HomeShot_" + DateTime.Now.ToString("yyyyMMddHHmmssfff")) + ".png";
             }
             human.Save(path, texture);
+            UnityEngine.Object.Destroy(texture);
             Console.WriteLine("Saved " + path);
             RenderTexture.active = null;
             RenderTexture.ReleaseTemporary(renderTexture);
 
             Console.WriteLine("editMode = " + editMode);
+            // Outside the editor there is no card list to reload.
+            if (editMode == null)
+            {
+                return;
+            }
             // The card list is reached through private fields by name, so renaming those fields in
             // the game breaks this step at runtime.
             DataCustomEdit dataCustomEdit = (DataCustomEdit)typeof(EditMode)
@@ -318,6 +324,7 @@ namespace HomeShot
                 // ReadAllBytes throw and ends this capture.
                 Texture2D watermarkTexture = BitmapToTexture2D(File.ReadAllBytes(watermarkPath));
                 watermarker.AddWatermark(texture, watermarkTexture);
+                UnityEngine.Object.Destroy(watermarkTexture);
             }
 
             bool useJpeg = ModPrefs.GetBool("HomeShot", "use_jpeg", false, false);
@@ -344,6 +351,7 @@ namespace HomeShot
                 Console.WriteLine("Using watermark " + watermarkPath);
                 Texture2D watermarkTexture = BitmapToTexture2D(File.ReadAllBytes(watermarkPath));
                 watermarker.AddWatermark(targetTexture, watermarkTexture);
+                UnityEngine.Object.Destroy(watermarkTexture);
             }
         }
 

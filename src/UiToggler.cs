@@ -61,7 +61,11 @@ namespace HomeShot
         {
             foreach (KeyValuePair<Canvas, bool> entry in canvasStates)
             {
-                entry.Key.enabled = entry.Value;
+                // Canvases destroyed while hidden are skipped, as are the behaviours below.
+                if (entry.Key != null)
+                {
+                    entry.Key.enabled = entry.Value;
+                }
             }
             foreach (KeyValuePair<MonoBehaviour, bool> entry in monoBehaviours)
             {

@@ -33,8 +33,9 @@ namespace HomeShot
                     int targetIndex = rowStart + x;
                     int watermarkIndex = y * watermarkTexture.width + x;
                     // The length checks drop pixels past the end of the target when the watermark
-                    // is taller than it.
-                    if (targetIndex < targetPixels.Length && watermarkIndex < watermarkPixels.Length)
+                    // is taller than it; the column check drops those left of it when it is wider.
+                    if (x >= watermarkTexture.width - targetTexture.width && targetIndex < targetPixels.Length
+                        && watermarkIndex < watermarkPixels.Length)
                     {
                         Color32 targetColor = targetPixels[targetIndex];
                         Color32 watermarkColor = watermarkPixels[watermarkIndex];

@@ -107,6 +107,20 @@ namespace HomeShot.Tests
         }
 
         [Fact]
+        public void AWatermarkWiderThanTheOutputIsCutAtItsLeftEdge()
+        {
+            WriteRedPng("mark.png", 40, 2);
+            Start("width = 64", "height = 36", "output_width = 32", "output_height = 18",
+                "watermark = 1", "watermark_png = mark.png");
+
+            Frame("Pause");
+
+            Color32[] pixels = Load(Assert.Single(Files("UserData/cap"))).GetPixels32();
+            Assert.All(pixels.Take(64), pixel => Assert.Equal(new Color32(255, 0, 0, 255), pixel));
+            Assert.All(pixels.Skip(64), pixel => Assert.Equal(Background, pixel));
+        }
+
+        [Fact]
         public void OptimizeCameraCapturesAndRestoresTheCamera()
         {
             Start("width = 64", "height = 36", "optimize_camera = 1", "hdr = 1", "rendering_path = forward");

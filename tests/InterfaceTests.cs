@@ -58,5 +58,19 @@ namespace HomeShot.Tests
             Assert.True(shown.enabled);
             Assert.False(hidden.enabled);
         }
+
+        [Fact]
+        public void ACanvasDestroyedWhileHiddenLeavesTheRestToBeShown()
+        {
+            Canvas destroyed = Object.FindObjectOfType<Canvas>();
+            Canvas other = new GameObject("Other Canvas").AddComponent<Canvas>();
+            Start("width = 1920", "height = 1080", "output_width = 577", "output_height = 1080");
+            Frame("Ctrl+Alt+G");
+            Frame("Shift+Space");
+            Object.Destroy(destroyed);
+
+            Assert.Contains(Box, Frame("Shift+Space"));
+            Assert.True(other.enabled);
+        }
     }
 }

@@ -120,11 +120,25 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// A component that can be switched on and off.
+    /// A component that can be switched on and off; switching a destroyed one throws, as the
+    /// engine does.
     /// </summary>
     public class Behaviour : Component
     {
-        public bool enabled { get; set; } = true;
+        private bool isEnabled = true;
+
+        public bool enabled
+        {
+            get { return isEnabled; }
+            set
+            {
+                if (!this)
+                {
+                    throw new InvalidOperationException("The " + GetType().Name + " has been destroyed.");
+                }
+                isEnabled = value;
+            }
+        }
 
         public bool isActiveAndEnabled
         {
