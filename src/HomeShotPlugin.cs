@@ -63,10 +63,10 @@ namespace HomeShot
             ModPrefs.GetBool("HomeShot", "watermark", false, true);
             ModPrefs.GetString("HomeShot", "watermark_png", "", true);
             // Built-in card watermark, used when card_watermark is on and watermark_png is blank.
-            cardWatermarkTexture = BitmapToTexture2D(Properties.Resources.Watermark_png);
+            cardWatermarkTexture = PngToTexture2D(Properties.Resources.Watermark_png);
         }
 
-        private Texture2D BitmapToTexture2D(byte[] png)
+        private Texture2D PngToTexture2D(byte[] png)
         {
             // The 1x1 size is a placeholder; LoadImage resizes the texture to the decoded image.
             Texture2D texture = new Texture2D(1, 1, TextureFormat.ARGB32, false);
@@ -322,7 +322,7 @@ namespace HomeShot
                 string watermarkPath = ModPrefs.GetString("HomeShot", "watermark_png", "", false);
                 // The watermark file is read on every capture; a missing or blank path makes
                 // ReadAllBytes throw and ends this capture.
-                Texture2D watermarkTexture = BitmapToTexture2D(File.ReadAllBytes(watermarkPath));
+                Texture2D watermarkTexture = PngToTexture2D(File.ReadAllBytes(watermarkPath));
                 watermarker.AddWatermark(texture, watermarkTexture);
                 UnityEngine.Object.Destroy(watermarkTexture);
             }
@@ -349,7 +349,7 @@ namespace HomeShot
                     return;
                 }
                 Console.WriteLine("Using watermark " + watermarkPath);
-                Texture2D watermarkTexture = BitmapToTexture2D(File.ReadAllBytes(watermarkPath));
+                Texture2D watermarkTexture = PngToTexture2D(File.ReadAllBytes(watermarkPath));
                 watermarker.AddWatermark(targetTexture, watermarkTexture);
                 UnityEngine.Object.Destroy(watermarkTexture);
             }
