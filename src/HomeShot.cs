@@ -282,10 +282,10 @@ namespace HomeShot
 				int anchorH = (captureH - outputH) / 2;
 				// Capture pixels are scaled to screen pixels so the guide box fits any window
 				// size.
-				float boxAnchorW = (float)anchorW / (float)captureW * (float)Screen.width;
-				float boxAnchorH = (float)anchorH / (float)captureH * (float)Screen.height;
-				float boxW = (float)outputW / (float)captureW * (float)Screen.width;
-				float boxH = (float)outputH / (float)captureH * (float)Screen.height;
+				float boxAnchorW = (float)anchorW / captureW * Screen.width;
+				float boxAnchorH = (float)anchorH / captureH * Screen.height;
+				float boxW = (float)outputW / captureW * Screen.width;
+				float boxH = (float)outputH / captureH * Screen.height;
 				GUI.Box(new Rect(boxAnchorW, boxAnchorH, boxW, boxH), GUIContent.none);
 			}
 		}
