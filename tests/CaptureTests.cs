@@ -7,7 +7,7 @@ using Xunit;
 namespace HomeShot.Tests
 {
     /// <summary>
-    /// J2 and J3: the capture keys, and the rules the captures rest on.
+    /// The capture keys, and the rules the captures rest on.
     /// </summary>
     public class CaptureTests : GameFolder
     {

@@ -6,7 +6,7 @@ using Xunit;
 namespace HomeShot.Tests
 {
     /// <summary>
-    /// J4: the character card saved from the editor with Ctrl+Alt+S.
+    /// The character card saved from the editor with Ctrl+Alt+S.
     /// </summary>
     public class CardTests : GameFolder
     {

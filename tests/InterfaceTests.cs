@@ -5,7 +5,7 @@ using Xunit;
 namespace HomeShot.Tests
 {
     /// <summary>
-    /// J5, J6 and J7: the settings window, the grid and hiding the interface.
+    /// The settings window, the grid and hiding the interface.
     /// </summary>
     public class InterfaceTests : GameFolder
     {

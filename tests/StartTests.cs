@@ -6,7 +6,7 @@ using Xunit;
 namespace HomeShot.Tests
 {
     /// <summary>
-    /// J1: the loader starts the plugin and loads levels.
+    /// The loader starts the plugin and loads levels.
     /// </summary>
     public class StartTests : GameFolder
     {
